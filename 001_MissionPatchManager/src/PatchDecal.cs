@@ -36,9 +36,10 @@ namespace MissionPatchManager
         public override void OnStart(StartState state)
         {
             base.OnStart(state);
-            // Applies the index restored from the saved vessel, so the chosen patch shows when the
-            // part starts.
+            // Applies the index and visibility restored from the saved vessel, so the chosen patch
+            // shows, or stays hidden, when the part starts.
             MissionPatchManager.Instance.ApplyTexture(textureQuadTransform, textureAssetIndex);
+            textureQuadTransform.gameObject.SetActive(textureQuadVisible);
         }
 
         public override void OnLoad(ConfigNode node)

@@ -9,7 +9,7 @@ namespace UDKLDFilterCategory
     
     class UDKEditorFilter : UnityEngine.MonoBehaviour 
     {
-        private void OnAwake()
+        private void Awake()
         {
             Debug.Log("UDKEditorFiler: Loaded.");
         }
