@@ -80,7 +80,6 @@ public class PartModule : MonoBehaviour
 {
     public enum StartState
     {
-        None,
         Editor
     }
 
