@@ -46,6 +46,8 @@ namespace UnityEngine
     public class GameObject : Object
     {
         readonly List<Component> components = new List<Component>();
+        // True while a component's constructor runs, where the engine creates no texture.
+        internal static bool constructing;
         public Transform transform;
         public bool activeSelf = true;
 
@@ -68,7 +70,16 @@ namespace UnityEngine
         // Creates the component, then sends it Awake and Start where its class has them.
         public Component AddComponent(Type type)
         {
-            Component component = (Component)Activator.CreateInstance(type, true);
+            Component component;
+            constructing = true;
+            try
+            {
+                component = (Component)Activator.CreateInstance(type, true);
+            }
+            finally
+            {
+                constructing = false;
+            }
             component.name = name;
             component.gameObject = this;
             components.Add(component);
@@ -135,6 +146,10 @@ namespace UnityEngine
     {
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
+            if (GameObject.constructing)
+            {
+                throw new InvalidOperationException("No texture can be created in a MonoBehaviour constructor; create it in Awake or Start.");
+            }
             this.width = width;
             this.height = height;
         }

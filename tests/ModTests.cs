@@ -85,6 +85,12 @@ public class ModTests : IDisposable
     [Fact]
     public void PartStartsWithTheFirstPatchAndLogsTheCategoryModule()
     {
+        // The game compiles the prefab while loading, before the main menu.
+        PatchManager.Instance = null;
+        foreach (PartModule module in Game.BuildPart())
+        {
+            module.OnLoad(new ConfigNode());
+        }
         Logged(Game.MainMenu);
         PartModule[] modules = Game.BuildPart();
         Assert.Contains("UDKCategoryModule: Started.", Logged(() => Game.Start(modules)));

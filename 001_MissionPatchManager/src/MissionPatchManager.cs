@@ -19,7 +19,7 @@ namespace MissionPatchManager
 		public static MissionPatchManager Instance;
 		public static Dictionary<string, Texture2D> Textures = new Dictionary<string, Texture2D>();
 		
-		public MissionPatchManager()
+		public void Awake()
 		{
             if (Instance != null)
             {

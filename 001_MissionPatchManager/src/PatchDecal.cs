@@ -29,8 +29,10 @@ namespace MissionPatchManager
 
 			textureQuadTransform = part.FindModelTransform(textureQuadName);
 			textureQuadVisible = true;
-            // Needs MissionPatchManager to have started already; with 3 patches this is 2.
-            textureAssetCount = MissionPatchManager.Instance.ReturnTextureCount();
+            // With 3 patches this is 2; the prefab, compiled while the game loads, wakes before
+            // MissionPatchManager has started, and its parts read the count when they wake.
+            if (MissionPatchManager.Instance != null)
+                textureAssetCount = MissionPatchManager.Instance.ReturnTextureCount();
 		}
 
         public override void OnStart(StartState state)
@@ -45,7 +47,8 @@ namespace MissionPatchManager
         public override void OnLoad(ConfigNode node)
         {
             base.OnLoad(node);
-            MissionPatchManager.Instance.ApplyTexture(textureQuadTransform, textureAssetIndex);
+            if (MissionPatchManager.Instance != null)
+                MissionPatchManager.Instance.ApplyTexture(textureQuadTransform, textureAssetIndex);
         }
 
         public override void OnSave(ConfigNode node)
