@@ -66,7 +66,7 @@ public class ModTests : IDisposable
         string log = Logged(Game.MainMenu);
         Assert.Contains("MissionPatchManager: 3 mission patches successfully loaded.", log);
         Assert.Equal(Directory.GetFiles(patches).Select(Path.GetFileName).OrderBy(f => f), PatchManager.Textures.Keys.Select(Path.GetFileName).OrderBy(f => f));
-        Assert.Equal(2, PatchManager.Instance.ReturnTextureCount());
+        Assert.Equal(2, PatchManager.Instance.ReturnLastTextureIndex());
         Assert.Contains("UDKEditorFiler: Loaded.", log);
     }
 

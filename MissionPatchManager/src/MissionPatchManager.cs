@@ -78,10 +78,10 @@ namespace MissionPatchManager
         }
 
         /// <summary>
-        /// Returns the highest valid index, not the count: with 5 patches this is 4, and with none
+        /// Returns the highest valid index: with 5 patches this is 4, and with none
         /// it is -1.
         /// </summary>
-        public int ReturnTextureCount()
+        public int ReturnLastTextureIndex()
         {
             return (Textures.Count() - 1);
         }

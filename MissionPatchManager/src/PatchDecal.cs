@@ -20,7 +20,7 @@ namespace MissionPatchManager
         /// <summary>
         /// Highest valid patch index, used as the wrap point when cycling.
         /// </summary>
-        public int textureAssetCount = 0;
+        public int textureAssetLastIndex = 0;
 
         // Initialization of Hidden Objects
 		public override void OnAwake()
@@ -30,9 +30,9 @@ namespace MissionPatchManager
 			textureQuadTransform = part.FindModelTransform(textureQuadName);
 			textureQuadVisible = true;
             // With 3 patches this is 2; the prefab, compiled while the game loads, wakes before
-            // MissionPatchManager has started, and its parts read the count when they wake.
+            // MissionPatchManager has started, and its parts read the last index when they wake.
             if (MissionPatchManager.Instance != null)
-                textureAssetCount = MissionPatchManager.Instance.ReturnTextureCount();
+                textureAssetLastIndex = MissionPatchManager.Instance.ReturnLastTextureIndex();
 		}
 
         public override void OnStart(StartState state)
@@ -70,7 +70,7 @@ namespace MissionPatchManager
             if (textureAssetIndex != 0)
                 textureAssetIndex--;
             else
-                textureAssetIndex = textureAssetCount;
+                textureAssetIndex = textureAssetLastIndex;
 
             MissionPatchManager.Instance.ApplyTexture(textureQuadTransform, textureAssetIndex);
         }
@@ -79,7 +79,7 @@ namespace MissionPatchManager
         public void NextPatch()
         {
             // Wraps from the last patch back to the first.
-            if (textureAssetIndex != textureAssetCount)
+            if (textureAssetIndex != textureAssetLastIndex)
                 textureAssetIndex++;
             else
                 textureAssetIndex = 0;
