@@ -36,15 +36,13 @@ namespace MissionPatchManager
 		/// </summary>
 		public void LoadTextures()
 		{
-			string assemblyDir = Assembly.GetExecutingAssembly().Location.Replace(@"\", "/");
-			string dirLocation = Path.GetDirectoryName(assemblyDir).Replace(@"\", "/");
+			string assemblyLocation = Assembly.GetExecutingAssembly().Location.Replace(@"\", "/");
+			string dirLocation = Path.GetDirectoryName(assemblyLocation).Replace(@"\", "/");
 			string texturesLocation = Path.Combine(dirLocation, "Patches").Replace(@"\", "/");
 
 			Textures.Clear();
 
-			string[] fileLookup = Directory.GetFiles(texturesLocation);
-
-			foreach (var file in fileLookup)
+			foreach (var file in Directory.GetFiles(texturesLocation))
 			{
 				// Strips the folder plus a backslash to leave the file name; the key is the full
 				// path if the separator differs.
@@ -67,13 +65,11 @@ namespace MissionPatchManager
             if (textureIndex < 0 || textureIndex >= Textures.Count)
                 return;
 
-            var tex = Textures.ElementAt(textureIndex).Key;
+            var textureName = Textures.ElementAt(textureIndex).Key;
 
-            if (tex != null)
+            if (textureName != null)
             {
-                Texture2D texture = Textures.ElementAt(textureIndex).Value;
-                MeshRenderer mr = patchTransform.GetComponent<MeshRenderer>();
-                mr.material.mainTexture = texture;
+                patchTransform.GetComponent<MeshRenderer>().material.mainTexture = Textures.ElementAt(textureIndex).Value;
             }
         }
 
