@@ -88,7 +88,7 @@ namespace UDKLDFilterCategory
         // Puts the custom filter into the editor's filter category. From there it can become re-sized, moved, pinned, etc.
         public void CreateCategory()
         {
-            // Icon for category button (uses proper RUI icon class)
+            // Icon for category button
             RUI.Icons.Selectable.Icon icon = new RUI.Icons.Selectable.Icon("UDKLDEditor", UDKLDTextureManager.CategoryIcon, UDKLDTextureManager.CategoryIcon, true);
 
             // Gets "Filter by Function" Category
